@@ -377,3 +377,10 @@ public class Block : c2d_GameObj
         }
     }
 }
+
+public enum BlockState
+{
+    DRAG,
+    DYNAMIC_STAR,
+    DYNAMIC_MASSUP
+}

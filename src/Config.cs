@@ -150,3 +150,14 @@ public class SeesawData
     public float lowAngle = 0;
     public float upperAngle = 359;
 }
+
+/// <summary>
+/// Each name other than Normal equals the name of its data class.
+/// </summary>
+public enum GameObjType
+{
+    Normal,
+    ForceBreak,
+    SpringItem,
+    SeesawData
+}

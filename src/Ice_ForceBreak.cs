@@ -25,10 +25,6 @@ public class Ice_ForceBreak : Zhangaiwu
         this._r2d.bodyType = RigidbodyType2D.Dynamic;
     }
 
-    void Start()
-    {
-
-    }
     void Update()
     {
 

@@ -86,3 +86,16 @@ public class c2d_GameObj : MonoBehaviour, ColliderCtrl
         }
     }
 }
+
+public enum DynamicShape
+{
+}
+
+/// <summary>
+/// The collider-size calls that the link test makes on a placed item.
+/// </summary>
+public interface ColliderCtrl
+{
+    void SetColliderBig();
+    void SetColliderNormal();
+}
