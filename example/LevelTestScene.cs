@@ -165,5 +165,6 @@ public static class LevelTestScene
         foreach (var i in ice) Debug.Log(i.gameObject.activeSelf ? "the ice holds" : $"the ice broke: hidden, {Count("fangkuaisuipian")} shard effect(s)");
     }
 
-    private static int Count(string name) => Object.FindObjectsOfType<Transform>().Count(t => t.gameObject.name == name);
+    /// <summary>How many live objects of the scene bear the name.</summary>
+    public static int Count(string name) => Object.FindObjectsOfType<Transform>().Count(t => t.gameObject.name == name);
 }

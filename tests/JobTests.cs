@@ -14,7 +14,6 @@ public class JobTests
 {
     private static T[] All<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>();
     private static Transform Item(string name) => All<Transform>().First(t => t.gameObject.name == name);
-    private static int Count(string name) => All<Transform>().Count(t => t.gameObject.name == name);
 
     private static void Frames(int count, Func<bool> until = null)
     {
@@ -104,12 +103,12 @@ public class JobTests
         var ground = Item("ground").GetComponentInChildren<SpriteRenderer>().transform;
         foreach (var (x, width) in new[] { (3f, 1), (9f, 2) })
         {
-            var fogs = Count("fog");
+            var fogs = LevelTestScene.Count("fog");
             var block = LevelTestScene.Drag(x, 2);
             var body = block.GetComponent<Rigidbody2D>();
             Frames(300, body.IsSleeping);
             Assert.NotEqual(-6, ground.position.y);
-            Assert.Equal(width, Count("fog") - fogs);
+            Assert.Equal(width, LevelTestScene.Count("fog") - fogs);
             Assert.Contains(block.GetComponent<BoxCollider2D>(), GameManager.I.c2dInGame);
             Assert.Equal(new Vector2(width, 1), block.GetComponent<BoxCollider2D>().size);
             Assert.Equal(0, body.mass);
@@ -153,7 +152,7 @@ public class JobTests
         Frames(20);
         Assert.False(ice.gameObject.activeSelf);
         Assert.All(ice.GetComponents<Collider2D>(), c => Assert.False(c.enabled));
-        Assert.Equal(1, Count("fangkuaisuipian"));
+        Assert.Equal(1, LevelTestScene.Count("fangkuaisuipian"));
     }
 
     [Fact]
