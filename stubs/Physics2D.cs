@@ -99,8 +99,11 @@ namespace UnityEngine
 
         private static List<Rigidbody2D> Bodies() => Engine.Live().OfType<Rigidbody2D>().Where(r => r.simulated).ToList();
 
-        internal static float Weight(Rigidbody2D body) => body.mass * Gravity * body.gravityScale +
-            Bodies().Where(r => r != body && r.support.Any(c => Engine.Tree(body.gameObject).Contains(c.gameObject))).Sum(Weight);
+        internal static float Weight(Rigidbody2D body)
+        {
+            var held = Engine.Tree(body.gameObject).ToList();
+            return body.mass * Gravity * body.gravityScale + Bodies().Where(r => r != body && r.support.Any(c => held.Contains(c.gameObject))).Sum(Weight);
+        }
 
         /// <summary>One step: a free dynamic body falls; on meeting a solid collider below it, it stops on top of it.</summary>
         internal static void Simulate()
