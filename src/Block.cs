@@ -101,7 +101,7 @@ public class Block : c2d_GameObj
         // Wider tilts get a stronger push, for example 3 degrees gives 60 and 6 degrees gives 80.
         var addForce = Mathf.Lerp(40, 80, Mathf.Abs(theAngle) / 6);
         this.lineForHang.transform.eulerAngles = new Vector3(0, 0, theAngle);
-        this.lineForHang.push(addForce * Mathf.Sign(addForce));
+        this.lineForHang.push(addForce * Mathf.Sign(theAngle));
     }
 
     public void SetResetPos()
@@ -165,6 +165,7 @@ public class Block : c2d_GameObj
                 {
                     this.transform.localPosition = this.dragBeginPos;
                     this.transform.localScale=new Vector3(0.6f,0.6f,0.6f);
+                    this.lineForHang.gameObject.SetActive(true);
                 }
                 else
                 {
@@ -189,7 +190,9 @@ public class Block : c2d_GameObj
         var overLapCount=0;
         foreach (var item in this._dynamicColliderList)
         {
-            overLapCount+=item.OverlapCollider(new ContactFilter2D(),GameManager.I.c2dInGame.ToArray());
+            var results = new List<Collider2D>();
+            item.OverlapCollider(new ContactFilter2D(),results);
+            overLapCount+=results.FindAll(GameManager.I.c2dInGame.Contains).Count;
         }
         return overLapCount>0;
     }

@@ -9,8 +9,8 @@ public class DataUtil
     public static string GetLevelDataPathByCreator()
     {
         string path = Application.dataPath;
-        path = path.Replace("Assets", "LevelData");
-        path = path.Replace("minigame_Data", "LevelData");
+        path = System.Text.RegularExpressions.Regex.Replace(path, "Assets$", "LevelData");
+        path = System.Text.RegularExpressions.Regex.Replace(path, "minigame_Data$", "LevelData");
         if (!System.IO.Directory.Exists(path))
         {
             System.IO.Directory.CreateDirectory(path);

@@ -84,7 +84,8 @@ public class GameManager : MonoBehaviour
     private void LinkTest()
     {
         foreach (var c2d in c2dInGame) c2d.GetComponent<ColliderCtrl>().SetColliderBig();
-        var overLapC2ds = c2dInGame.FindAll(c2d => c2d.OverlapCollider(new ContactFilter2D(), c2dInGame.ToArray()) > 0);
+        var results = new List<Collider2D>();
+        var overLapC2ds = c2dInGame.FindAll(c2d => c2d.OverlapCollider(new ContactFilter2D(), results) > 0 && results.Exists(c2dInGame.Contains));
         foreach (var c2d in c2dInGame) c2d.GetComponent<ColliderCtrl>().SetColliderNormal();
         if (overLapC2ds.Count == 0) return;
         if (coroutineByLink != null) StopCoroutine(coroutineByLink);

@@ -44,7 +44,7 @@ public class Ice_ForceBreak : Zhangaiwu
             var obj = GameObject.Instantiate<GameObject>(chenzhuo);
             obj.transform.position = this.transform.Find("image").position + Vector3.forward;
             // Breaking deactivates the ice, so it stops running physics steps after this.
-            this.OnJoint2DBreak();
+            this.OnJointBreak2D();
         }
     }
 }

@@ -18,7 +18,7 @@ public class Zhangaiwu : c2d_GameObj
         SetToC2dInGame();
     }
 
-    protected virtual void OnJoint2DBreak()
+    protected virtual void OnJointBreak2D()
     {
         var j2d = this.GetComponent<Joint2D>();
         // Stores the size of the joint's reaction force, then disables the colliders so the hidden

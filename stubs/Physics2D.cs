@@ -44,9 +44,13 @@ namespace UnityEngine
         public abstract Bounds bounds { get; }
         internal bool Solid => enabled && gameObject.activeInHierarchy;
 
-        /// <summary>How many colliders of results, other than this one, overlap it.</summary>
-        public int OverlapCollider(ContactFilter2D contactFilter, Collider2D[] results) =>
-            Solid ? results.Count(c => c != this && c.Solid && Physics2D.Overlap(bounds, c.bounds)) : 0;
+        /// <summary>Fills results with every other collider that overlaps this one, and returns their count.</summary>
+        public int OverlapCollider(ContactFilter2D contactFilter, List<Collider2D> results)
+        {
+            results.Clear();
+            if (Solid) results.AddRange(Engine.Live().OfType<Collider2D>().Where(c => c != this && c.Solid && Physics2D.Overlap(bounds, c.bounds)));
+            return results.Count;
+        }
     }
 
     public class BoxCollider2D : Collider2D
@@ -133,6 +137,12 @@ namespace UnityEngine
                         .Select(x => new ContactPoint2D { point = new Vector2(x, b.max.y), collider = c }).ToArray();
                     foreach (var mb in body.GetComponents<MonoBehaviour>()) Engine.Send(mb, "OnCollisionEnter2D", new Collision2D { contacts = contacts });
                 }
+            }
+            // A joint whose reaction force exceeds its break force breaks: its object hears OnJointBreak2D, then the joint goes.
+            foreach (var joint in Engine.Live().OfType<Joint2D>().Where(j => j.enabled && !float.IsPositiveInfinity(j.breakForce) && j.reactionForce.magnitude > j.breakForce).ToList())
+            {
+                foreach (var mb in joint.GetComponents<MonoBehaviour>()) Engine.Send(mb, "OnJointBreak2D");
+                Object.Destroy(joint);
             }
         }
     }

@@ -92,8 +92,12 @@ public class JobTests
             var back = LevelTestScene.Drag(x, y);
             Assert.Equal((start, 0.6f, true), (back.transform.localPosition, back.transform.localScale.x, back.GetComponent<QuickDrag>().enabled));
         }
-        var body = LevelTestScene.Drag(3, 2).GetComponent<Rigidbody2D>();
-        Assert.Equal((RigidbodyType2D.Dynamic, 0f, false), (body.bodyType, body.mass, body.GetComponent<QuickDrag>().enabled));
+        // At (-6, 4) the block covers the last hanging block, which is not placed.
+        foreach (var (x, y) in new[] { (3f, 2f), (-6f, 4f) })
+        {
+            var body = LevelTestScene.Drag(x, y).GetComponent<Rigidbody2D>();
+            Assert.Equal((RigidbodyType2D.Dynamic, 0f, false), (body.bodyType, body.mass, body.GetComponent<QuickDrag>().enabled));
+        }
     }
 
     [Fact]
@@ -140,6 +144,11 @@ public class JobTests
     [Fact]
     public void IceBreaksUnderASmoothedLoadOverItsBreakForce()
     {
+        LevelTestScene.Build("100101");
+        var broken = All<Ice_ForceBreak>()[0];
+        broken.GetComponent<Joint2D>().breakForce = 5;
+        Engine.RunFrame();
+        Assert.False(broken.gameObject.activeSelf || broken.GetComponent<Collider2D>().enabled);
         LevelTestScene.Play(new[] { "100101", "0,3", "9,2" });
         var ice = All<Ice_ForceBreak>()[0];
         Frames(100);
