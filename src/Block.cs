@@ -188,9 +188,9 @@ public class Block : c2d_GameObj
     private bool IsContantOher()
     {
         var overLapCount=0;
+        var results = new List<Collider2D>();
         foreach (var item in this._dynamicColliderList)
         {
-            var results = new List<Collider2D>();
             item.OverlapCollider(new ContactFilter2D(),results);
             overLapCount+=results.FindAll(GameManager.I.c2dInGame.Contains).Count;
         }
