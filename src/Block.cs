@@ -50,13 +50,13 @@ public class Block : c2d_GameObj
         this._r2d = this.gameObject.GetComponent<Rigidbody2D>();
     }
     private float shockTime;
-    private float beginShackAngle = -90;
-    public void SetCollitionShock(SpriteRenderer sr)
+    private float beginShakeAngle = -90;
+    public void SetCollisionShock(SpriteRenderer sr)
     {
         shockTime = Time.time;
-        StartCoroutine(this.CollitionShock(sr));
+        StartCoroutine(this.CollisionShock(sr));
     }
-    IEnumerator CollitionShock(SpriteRenderer sr)
+    IEnumerator CollisionShock(SpriteRenderer sr)
     {
         var cache = sr.transform.position;
         int i = 0;
@@ -65,7 +65,7 @@ public class Block : c2d_GameObj
             var t = Time.time - shockTime;
             // Bounces the sprite vertically with an amplitude that shrinks to zero over 0.07
             // seconds.
-            sr.transform.position = new Vector3(sr.transform.position.x, cache.y + Mathf.Sin(beginShackAngle + i * 80) * (0.07f - t), sr.transform.position.z);
+            sr.transform.position = new Vector3(sr.transform.position.x, cache.y + Mathf.Sin(beginShakeAngle + i * 80) * (0.07f - t), sr.transform.position.z);
             i++;
             yield return new WaitForEndOfFrame();
         }
@@ -161,7 +161,7 @@ public class Block : c2d_GameObj
                     Mathf.Clamp((int)(ziDan.y > 0 ? ziDan.y + 0.5 : ziDan.y - 0.5), 3, 5), 0);
                 // If the block overlaps a placed collider, it goes back to its start at hang scale
                 // and stays draggable.
-                if (IsContantOher())
+                if (IsContactOther())
                 {
                     this.transform.localPosition = this.dragBeginPos;
                     this.transform.localScale=new Vector3(0.6f,0.6f,0.6f);
@@ -185,7 +185,7 @@ public class Block : c2d_GameObj
     /// Counts overlaps only against the colliders registered in c2dInGame, which excludes other
     /// hanging blocks.
     /// </summary>
-    private bool IsContantOher()
+    private bool IsContactOther()
     {
         var overLapCount=0;
         var results = new List<Collider2D>();
@@ -197,7 +197,7 @@ public class Block : c2d_GameObj
         return overLapCount>0;
     }
 
-    private void QuickEnabel(bool enable)
+    private void QuickEnable(bool enable)
     {
         _qDrag.enabled = enable;
     }
@@ -218,8 +218,8 @@ public class Block : c2d_GameObj
                 {
                     // Moves the block so its ColliderStore point sits on the swinging line's
                     // point.
-                    var pointWordPos =   (Vector3) (this.transform.localToWorldMatrix * cs.point.localPosition);
-                    this.transform.position =  lineForHang.point.position-pointWordPos;
+                    var pointWorldPos =   (Vector3) (this.transform.localToWorldMatrix * cs.point.localPosition);
+                    this.transform.position =  lineForHang.point.position-pointWorldPos;
                 }
                 else
                 {
@@ -231,7 +231,7 @@ public class Block : c2d_GameObj
                     {
                         overAll.Encapsulate(_dynamicColliderList[i].bounds);
                     }
-                    GameManager.I.SetDragFlag(overAll, this.IsContantOher());
+                    GameManager.I.SetDragFlag(overAll, this.IsContactOther());
                 }
                 break;
             case BlockState.DYNAMIC_STAR:
@@ -269,7 +269,7 @@ public class Block : c2d_GameObj
                 break;
             case BlockState.DYNAMIC_STAR:
                 this._touchArea.enabled = false;
-                this.QuickEnabel(false);
+                this.QuickEnable(false);
                 this._r2d.bodyType = RigidbodyType2D.Dynamic;
                 this._r2d.drag = 1f;
                 // Mass is 0 while falling; the real mass is applied one physics step after landing
@@ -375,7 +375,7 @@ public class Block : c2d_GameObj
                 }
 
                 // Shakes the sprite of the first contact's collider.
-                this.SetCollitionShock(col.contacts[0].collider.GetComponentInChildren<SpriteRenderer>());
+                this.SetCollisionShock(col.contacts[0].collider.GetComponentInChildren<SpriteRenderer>());
                 break;
         }
     }

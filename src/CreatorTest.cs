@@ -14,7 +14,7 @@ public class CreatorTest : MonoBehaviour
     {
         // Assigning replaces any earlier handler, so only the latest test scene gets the overlap
         // callback.
-        GameManager.I.linkTestSuccesAction=(List<Collider2D> overLapC2ds)=> {
+        GameManager.I.linkTestSuccessAction=(List<Collider2D> overLapC2ds)=> {
             this.SetOverLapColor(overLapC2ds, Color.green);
         };
     }

@@ -41,7 +41,7 @@ public class DataUtil
     public static void SaveLevelData(string levelId, string levelJson)
     {
         // The id string is used as given and is not padded, unlike the loaders.
-        FileUtil.Wirte(levelJson, GetLevelDataPathByCreator() + "/" + levelId + ".txt");
+        FileUtil.Write(levelJson, GetLevelDataPathByCreator() + "/" + levelId + ".txt");
     }
 
 }

@@ -15,7 +15,7 @@ public class GameManager : MonoBehaviour
     public List<Collider2D> c2dInGame = new List<Collider2D>();
     public List<Rigidbody2D> sleepingTestGroup = new List<Rigidbody2D>();
     public bool isCheckSleep = false;
-    public Action<List<Collider2D>> linkTestSuccesAction;
+    public Action<List<Collider2D>> linkTestSuccessAction;
     public Coroutine coroutineByLink;
 
     private void Awake()
@@ -89,6 +89,6 @@ public class GameManager : MonoBehaviour
         foreach (var c2d in c2dInGame) c2d.GetComponent<ColliderCtrl>().SetColliderNormal();
         if (overLapC2ds.Count == 0) return;
         if (coroutineByLink != null) StopCoroutine(coroutineByLink);
-        linkTestSuccesAction(overLapC2ds);
+        linkTestSuccessAction(overLapC2ds);
     }
 }
