@@ -92,8 +92,8 @@ public class Block : c2d_GameObj
     public void GenerateLineForHang()
     {
 
-        GameObject ps = Resources.Load<GameObject>("HelpPrefab/line");
-        this.lineForHang = Instantiate(ps).GetComponent<LineForHang>();
+        GameObject linePrefab = Resources.Load<GameObject>("HelpPrefab/line");
+        this.lineForHang = Instantiate(linePrefab).GetComponent<LineForHang>();
         var pos = this.transform.position;
         // The line is anchored at height 6.8 above the block, tilted by up to 6 degrees.
         this.lineForHang.transform.position = new Vector3(pos.x, 6.8f, 0);
@@ -117,12 +117,12 @@ public class Block : c2d_GameObj
         {
             case BlockState.DRAG:
                 this.transform.localScale = Vector3.one;
-                var ziDan = this.transform.localPosition;
-                ziDan += Vector3.up;
+                var localPos = this.transform.localPosition;
+                localPos += Vector3.up;
                 // Adds one unit upward and rounds half away from zero, then clamps x to -15..15
                 // and y to 3..5; for example 2.4 becomes 3.
-                this.dragBlockPos = new Vector3(Mathf.Clamp((int)(ziDan.x > 0 ? ziDan.x + 0.5 : ziDan.x - 0.5), -15, 15),
-                    Mathf.Clamp((int)(ziDan.y > 0 ? ziDan.y + 0.5 : ziDan.y - 0.5), 3, 5), 0);
+                this.dragBlockPos = new Vector3(Mathf.Clamp((int)(localPos.x > 0 ? localPos.x + 0.5 : localPos.x - 0.5), -15, 15),
+                    Mathf.Clamp((int)(localPos.y > 0 ? localPos.y + 0.5 : localPos.y - 0.5), 3, 5), 0);
                 break;
             case BlockState.DYNAMIC_STAR:
                 break;
@@ -155,10 +155,10 @@ public class Block : c2d_GameObj
         {
             case BlockState.DRAG:
                 GameManager.I.rectTransformDragFlag.gameObject.SetActive(false);
-                var ziDan = this.transform.localPosition;
+                var localPos = this.transform.localPosition;
                 // Snaps the drop with the same rule as OnDrag but without the upward unit.
-                this.transform.localPosition = new Vector3(Mathf.Clamp((int)(ziDan.x > 0 ? ziDan.x + 0.5 : ziDan.x - 0.5), -15, 15),
-                    Mathf.Clamp((int)(ziDan.y > 0 ? ziDan.y + 0.5 : ziDan.y - 0.5), 3, 5), 0);
+                this.transform.localPosition = new Vector3(Mathf.Clamp((int)(localPos.x > 0 ? localPos.x + 0.5 : localPos.x - 0.5), -15, 15),
+                    Mathf.Clamp((int)(localPos.y > 0 ? localPos.y + 0.5 : localPos.y - 0.5), 3, 5), 0);
                 // If the block overlaps a placed collider, it goes back to its start at hang scale
                 // and stays draggable.
                 if (IsContactOther())
@@ -351,7 +351,7 @@ public class Block : c2d_GameObj
         {
             case BlockState.DYNAMIC_STAR:
                 this.SetState(BlockState.DYNAMIC_MASSUP);
-                GameObject chenzhuo = Resources.Load<GameObject>("HelpPrefab/fog");
+                GameObject fogPrefab = Resources.Load<GameObject>("HelpPrefab/fog");
                 // Two contacts less than 1.1 apart produce one puff at their midpoint; otherwise
                 // each contact gets its own puff.
                 if (col.contacts.Length == 2 && Vector2.Distance(col.contacts[0].point, col.contacts[1].point) <= 1.1)
@@ -362,14 +362,14 @@ public class Block : c2d_GameObj
                         avgPos += contact.point;
                     }
                     avgPos /= 2;
-                    var obj = Instantiate<GameObject>(chenzhuo);
+                    var obj = Instantiate<GameObject>(fogPrefab);
                     obj.transform.position = new Vector3(avgPos.x, avgPos.y, -2);
                 }
                 else
                 {
                     foreach (var contact in col.contacts)
                     {
-                        var obj = Instantiate<GameObject>(chenzhuo);
+                        var obj = Instantiate<GameObject>(fogPrefab);
                         obj.transform.position = new Vector3(contact.point.x, contact.point.y, -2);
                     }
                 }

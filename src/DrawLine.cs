@@ -32,13 +32,13 @@ public class DrawLine : MonoBehaviour
         {
             Vector3 leftPoint = camera.WorldToScreenPoint(new Vector3(-13, i, 0));
             Vector3 rightPoint = camera.WorldToScreenPoint(new Vector3(13, i, 0));
-            DrawLine1(leftPoint.x, leftPoint.y, rightPoint.x, rightPoint.y);
+            DrawScreenLine(leftPoint.x, leftPoint.y, rightPoint.x, rightPoint.y);
         }
         for (int i = -13; i <= 13; i++)
         {
             Vector3 topPoint = camera.WorldToScreenPoint(new Vector3(i, -7, 0));
             Vector3 bottomPoint = camera.WorldToScreenPoint(new Vector3(i, 7, 0));
-            DrawLine1(topPoint.x, topPoint.y, bottomPoint.x, bottomPoint.y);
+            DrawScreenLine(topPoint.x, topPoint.y, bottomPoint.x, bottomPoint.y);
         }
         GL.End();
     }
@@ -47,7 +47,7 @@ public class DrawLine : MonoBehaviour
     /// Converts pixel coordinates to 0..1 viewport space; for example x 960 on a 1920 wide screen
     /// becomes 0.5.
     /// </summary>
-    void DrawLine1(float x1, float y1, float x2, float y2)
+    void DrawScreenLine(float x1, float y1, float x2, float y2)
     {
         GL.Vertex(new Vector3(x1 / Screen.width, y1 / Screen.height, 0));
         GL.Vertex(new Vector3(x2 / Screen.width, y2 / Screen.height, 0));

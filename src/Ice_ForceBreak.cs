@@ -40,8 +40,8 @@ public class Ice_ForceBreak : Zhangaiwu
         if (this.fixedForce > breakForce)
         {
             j2d.breakForce = 0;
-            GameObject chenzhuo = Resources.Load<GameObject>("HelpPrefab/fangkuaisuipian");
-            var obj = GameObject.Instantiate<GameObject>(chenzhuo);
+            GameObject shardPrefab = Resources.Load<GameObject>("HelpPrefab/fangkuaisuipian");
+            var obj = GameObject.Instantiate<GameObject>(shardPrefab);
             obj.transform.position = this.transform.Find("image").position + Vector3.forward;
             // Breaking deactivates the ice, so it stops running physics steps after this.
             this.OnJointBreak2D();
