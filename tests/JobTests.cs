@@ -9,7 +9,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>One test a job of ../shared/JOBS.md, in its order, on the level test scene of the example.</summary>
+/// <summary>One test for each thing the game's scripts do, on the level test scene of the example.</summary>
 public class JobTests
 {
     private static T[] All<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>();
