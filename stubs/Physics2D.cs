@@ -139,7 +139,7 @@ namespace UnityEngine
                 }
             }
             // A joint whose reaction force exceeds its break force breaks: its object hears OnJointBreak2D, then the joint goes.
-            foreach (var joint in Engine.Live().OfType<Joint2D>().Where(j => j.enabled && !float.IsPositiveInfinity(j.breakForce) && j.reactionForce.magnitude > j.breakForce).ToList())
+            foreach (var joint in Engine.Live().OfType<Joint2D>().Where(j => j.enabled && j.reactionForce.magnitude > j.breakForce).ToList())
             {
                 foreach (var mb in joint.GetComponents<MonoBehaviour>()) Engine.Send(mb, "OnJointBreak2D");
                 Object.Destroy(joint);
